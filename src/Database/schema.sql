@@ -1,0 +1,31 @@
+-- Applied at every start; each statement leaves existing tables and rows as they are.
+CREATE TABLE IF NOT EXISTS users (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    UserName TEXT NOT NULL UNIQUE,
+    Pass TEXT NOT NULL,
+    Nik TEXT NOT NULL DEFAULT '',
+    IsActive INTEGER NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS satusehat_credential (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    OrganizationId TEXT,
+    ClientId TEXT,
+    ClientSecret TEXT,
+    Environment TEXT,
+    AuthUrl TEXT,
+    BaseUrl TEXT,
+    IsActive INTEGER NOT NULL DEFAULT 1
+);
+
+CREATE TABLE IF NOT EXISTS satusehat_log (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    Module TEXT NOT NULL,
+    CaseId TEXT NOT NULL,
+    Kategori TEXT,
+    SatuSehatId TEXT,
+    IsSuccess INTEGER NOT NULL,
+    Message TEXT,
+    CreateBy TEXT,
+    CreateDate TEXT NOT NULL
+);

@@ -1,0 +1,85 @@
+using System.Net;
+using System.Text.RegularExpressions;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.Data.Sqlite;
+
+namespace SatuSehatUI.Tests
+{
+    /// <summary>
+    /// One program for all tests (Hangfire's storage is process-wide), on a temporary SQLite file
+    /// loaded with schema.sql and stubs/sample-data.sql.
+    /// </summary>
+    public class AppFixture : WebApplicationFactory<Program>
+    {
+        public static readonly string Root = FindRoot();
+        private readonly string dbPath = Path.Combine(Path.GetTempPath(), $"satusehat-test-{Guid.NewGuid():N}.db");
+
+        public AppFixture()
+        {
+            Sql(File.ReadAllText(Path.Combine(Root, "src/Database/schema.sql")) + File.ReadAllText(Path.Combine(Root, "stubs/sample-data.sql")));
+        }
+
+        protected override void ConfigureWebHost(IWebHostBuilder builder)
+        {
+            builder.UseSetting("ConnectionStrings:Default", $"Data Source={dbPath};Pooling=False");
+        }
+
+        public void Sql(string sql, params (string, object?)[] args)
+        {
+            using var conn = new SqliteConnection($"Data Source={dbPath};Pooling=False");
+            conn.Open();
+            using var cmd = conn.CreateCommand();
+            cmd.CommandText = sql;
+            foreach (var (name, value) in args) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
+            cmd.ExecuteNonQuery();
+        }
+
+        public object? Scalar(string sql)
+        {
+            using var conn = new SqliteConnection($"Data Source={dbPath};Pooling=False");
+            conn.Open();
+            using var cmd = conn.CreateCommand();
+            cmd.CommandText = sql;
+            return cmd.ExecuteScalar();
+        }
+
+        /// <summary>A browser in the test's place: its own cookies, redirects followed.</summary>
+        public HttpClient Browser() => CreateClient(new WebApplicationFactoryClientOptions { HandleCookies = true, AllowAutoRedirect = true });
+
+        /// <summary>Signs in through the real login form and answers the page it lands on.</summary>
+        public async Task<(HttpClient Client, HttpResponseMessage Page)> SignIn(string user = "admin", string pass = "admin123")
+        {
+            var client = Browser();
+            var page = await PostForm(client, "/Account/Login", "/Account/Login", ("UserName", user), ("Pass", pass));
+            return (client, page);
+        }
+
+        /// <summary>Opens formPage, takes its antiforgery token and posts the fields to action.</summary>
+        public static async Task<HttpResponseMessage> PostForm(HttpClient client, string formPage, string action, params (string, string)[] fields)
+        {
+            var html = await client.GetStringAsync(formPage);
+            var token = Regex.Match(html, "name=\"__RequestVerificationToken\" type=\"hidden\" value=\"([^\"]+)\"").Groups[1].Value;
+            var form = fields.Select(f => new KeyValuePair<string, string>(f.Item1, f.Item2)).Append(new("__RequestVerificationToken", token));
+            return await client.PostAsync(action, new FormUrlEncodedContent(form));
+        }
+
+        public static async Task<string> Text(HttpResponseMessage response) => WebUtility.HtmlDecode(await response.Content.ReadAsStringAsync());
+
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            File.Delete(dbPath);
+        }
+
+        private static string FindRoot()
+        {
+            var dir = AppContext.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "stubs", "sample-data.sql"))) dir = Path.GetDirectoryName(dir)!;
+            return dir;
+        }
+    }
+
+    [CollectionDefinition("app")]
+    public class AppCollection : ICollectionFixture<AppFixture> { }
+}
