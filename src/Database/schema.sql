@@ -29,3 +29,9 @@ CREATE TABLE IF NOT EXISTS satusehat_log (
     CreateBy TEXT,
     CreateDate TEXT NOT NULL
 );
+
+CREATE TABLE IF NOT EXISTS ruangan (
+    ActivityClass TEXT PRIMARY KEY,
+    Name TEXT NOT NULL,
+    LocationSatuSehatId TEXT
+);

@@ -12,6 +12,8 @@ namespace SatuSehatUI.Extension
         public static IServiceCollection AddSatuSehatServices(this IServiceCollection services)
         {
             services.AddSingleton<DbConnectionFactory>();
+            services.AddHttpClient("SatuSehat");
+            services.AddScoped<SatuSehatClient>();
             services.AddScoped<IAccountService, AccountService>();
             services.AddScoped<ICoreService, CoreService>();
             services.AddScoped<ISatuSehatService, SatuSehatService>();

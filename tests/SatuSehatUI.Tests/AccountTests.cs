@@ -66,14 +66,14 @@ namespace SatuSehatUI.Tests
                 Assert.Contains("value=\"ORG-BARU\"", html);
                 Assert.Contains("value=\"PRODUCTION\"", html);
 
-                var id = app.Scalar("SELECT Id FROM satusehat_credential")!.ToString()!;
+                var id = app.Sql("SELECT Id FROM satusehat_credential")!.ToString()!;
                 var updated = await AppFixture.PostForm(client, "/Konfigurasi/Credential", "/Konfigurasi/Credential",
                     ("Id", id), ("OrganizationId", "ORG-UBAH"), ("ClientId", "c1"), ("ClientSecret", "s2"), ("Environment", "DEV"), ("AuthUrl", "http://auth"), ("BaseUrl", "http://base"));
                 html = await AppFixture.Text(updated);
                 Assert.Contains("Credential Berhasil Disimpan", html);
                 Assert.Contains("value=\"ORG-UBAH\"", html);
                 Assert.Contains("value=\"DEV\"", html);
-                Assert.Equal(1L, app.Scalar("SELECT COUNT(*) FROM satusehat_credential"));
+                Assert.Equal(1L, app.Sql("SELECT COUNT(*) FROM satusehat_credential"));
             }
             finally
             {

@@ -1,18 +1,23 @@
+extern alias stub;
 using System.Net;
+using System.Text.Json.Nodes;
 using System.Text.RegularExpressions;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Mvc.Testing;
+using Microsoft.AspNetCore.TestHost;
 using Microsoft.Data.Sqlite;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace SatuSehatUI.Tests
 {
     /// <summary>
     /// One program for all tests (Hangfire's storage is process-wide), on a temporary SQLite file
-    /// loaded with schema.sql and stubs/sample-data.sql.
+    /// loaded with schema.sql and stubs/sample-data.sql, calling the SatuSehat stand-in hosted here.
     /// </summary>
     public class AppFixture : WebApplicationFactory<Program>
     {
         public static readonly string Root = FindRoot();
+        public readonly WebApplicationFactory<stub::Program> Stub = new();
         private readonly string dbPath = Path.Combine(Path.GetTempPath(), $"satusehat-test-{Guid.NewGuid():N}.db");
 
         public AppFixture()
@@ -23,25 +28,36 @@ namespace SatuSehatUI.Tests
         protected override void ConfigureWebHost(IWebHostBuilder builder)
         {
             builder.UseSetting("ConnectionStrings:Default", $"Data Source={dbPath};Pooling=False");
+            builder.ConfigureTestServices(services => services.AddHttpClient("SatuSehat").ConfigurePrimaryHttpMessageHandler(() => Stub.Server.CreateHandler()));
         }
 
-        public void Sql(string sql, params (string, object?)[] args)
+        /// <summary>Runs SQL on the program's database and answers the first value.</summary>
+        public object? Sql(string sql, params (string, object?)[] args)
         {
             using var conn = new SqliteConnection($"Data Source={dbPath};Pooling=False");
             conn.Open();
             using var cmd = conn.CreateCommand();
             cmd.CommandText = sql;
             foreach (var (name, value) in args) cmd.Parameters.AddWithValue(name, value ?? DBNull.Value);
-            cmd.ExecuteNonQuery();
+            return cmd.ExecuteScalar();
         }
 
-        public object? Scalar(string sql)
+        /// <summary>Waits for a background job's result to reach the database.</summary>
+        public async Task<object> WaitFor(string sql, params (string, object?)[] args)
         {
-            using var conn = new SqliteConnection($"Data Source={dbPath};Pooling=False");
-            conn.Open();
-            using var cmd = conn.CreateCommand();
-            cmd.CommandText = sql;
-            return cmd.ExecuteScalar();
+            for (var i = 0; i < 150; i++)
+            {
+                if (Sql(sql, args) is { } value and not DBNull) return value;
+                await Task.Delay(200);
+            }
+            throw new TimeoutException(sql);
+        }
+
+        /// <summary>A resource the stand-in stored, or null.</summary>
+        public async Task<JsonNode?> Stored(string type, string id)
+        {
+            var response = await Stub.CreateClient().GetAsync($"/fhir-r4/v1/{type}/{id}");
+            return response.IsSuccessStatusCode ? JsonNode.Parse(await response.Content.ReadAsStringAsync()) : null;
         }
 
         /// <summary>A browser in the test's place: its own cookies, redirects followed.</summary>
@@ -69,6 +85,7 @@ namespace SatuSehatUI.Tests
         protected override void Dispose(bool disposing)
         {
             base.Dispose(disposing);
+            Stub.Dispose();
             File.Delete(dbPath);
         }
 

@@ -19,7 +19,11 @@ namespace CoreRepositories.Services
             return (await conn.QueryAsync<SatuSehatLog>("SELECT * FROM satusehat_log ORDER BY CreateDate DESC, Id DESC")).ToList();
         }
 
-        public Task<List<dynamic>> GetListRuangan() => throw new NotImplementedException();
+        public async Task<List<dynamic>> GetListRuangan()
+        {
+            using var conn = db.Create();
+            return (await conn.QueryAsync("SELECT ActivityClass, Name, LocationSatuSehatId FROM ruangan ORDER BY ActivityClass")).ToList();
+        }
 
         public Task<List<dynamic>> GetListCasesModuleDrug(string dateRange, string status, string kategori, string module) => throw new NotImplementedException();
 
