@@ -35,3 +35,23 @@ CREATE TABLE IF NOT EXISTS ruangan (
     Name TEXT NOT NULL,
     LocationSatuSehatId TEXT
 );
+
+-- Kategori: RJ outpatient, RI inpatient, IGD emergency. VisitDate is an ISO date-time.
+CREATE TABLE IF NOT EXISTS kunjungan (
+    CaseId TEXT PRIMARY KEY,
+    PatientNik TEXT,
+    PatientName TEXT NOT NULL,
+    ActivityClass TEXT NOT NULL,
+    Kategori TEXT NOT NULL,
+    VisitDate TEXT NOT NULL,
+    EncounterSatuSehatId TEXT
+);
+
+-- ModuleType: RPS current illness, RPD past illness, RPK family history. Code is ICD-10.
+CREATE TABLE IF NOT EXISTS riwayat_penyakit (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    CaseId TEXT NOT NULL,
+    ModuleType TEXT NOT NULL,
+    Code TEXT NOT NULL,
+    Display TEXT NOT NULL
+);

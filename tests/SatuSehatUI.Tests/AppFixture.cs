@@ -53,6 +53,19 @@ namespace SatuSehatUI.Tests
             throw new TimeoutException(sql);
         }
 
+        /// <summary>
+        /// The visit's Encounter id; sends its room and the visit through their links first when
+        /// the visit has none.
+        /// </summary>
+        public async Task<string> SentVisit(HttpClient client, string caseId)
+        {
+            const string visit = "SELECT {0} FROM kunjungan WHERE CaseId = @caseId";
+            if (Sql(string.Format(visit, "EncounterSatuSehatId"), ("@caseId", caseId)) is string id) return id;
+            await client.GetAsync($"/Sumber/KirimLokasi?activityClass={Sql(string.Format(visit, "ActivityClass"), ("@caseId", caseId))}");
+            await client.GetAsync($"/Pelayanan/KirimKunjungan?caseId={caseId}&patientNik={Sql(string.Format(visit, "PatientNik"), ("@caseId", caseId))}&kategori={Sql(string.Format(visit, "Kategori"), ("@caseId", caseId))}");
+            return (string)Sql(string.Format(visit, "EncounterSatuSehatId"), ("@caseId", caseId))!;
+        }
+
         /// <summary>A resource the stand-in stored, or null.</summary>
         public async Task<JsonNode?> Stored(string type, string id)
         {

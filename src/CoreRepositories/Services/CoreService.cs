@@ -30,9 +30,26 @@ namespace CoreRepositories.Services
             return await conn.ExecuteAsync(sql, model) > 0;
         }
 
-        public Task<List<dynamic>> GetListKunjungan(string dateRange, string status, string kategori) => throw new NotImplementedException();
+        public async Task<List<dynamic>> GetListKunjungan(string dateRange, string status, string kategori)
+        {
+            using var conn = db.Create();
+            return (await conn.QueryAsync(
+                $"SELECT k.CaseId, k.PatientNik, k.PatientName, r.Name AS Ruangan, k.Kategori, k.VisitDate, k.EncounterSatuSehatId, {ListFilter.Status} FROM kunjungan k LEFT JOIN ruangan r ON r.ActivityClass = k.ActivityClass WHERE {ListFilter.Where} ORDER BY k.VisitDate, k.CaseId",
+                ListFilter.Params("encounter", dateRange, status, kategori))).ToList();
+        }
 
-        public Task<List<dynamic>> GetListRiwayatPenyakit(string dateRange, string status, string kategori, string module) => throw new NotImplementedException();
+        /// <summary>
+        /// One row a visit that has history rows of the module type module, with those rows.
+        /// </summary>
+        public async Task<List<dynamic>> GetListRiwayatPenyakit(string dateRange, string status, string kategori, string module)
+        {
+            using var conn = db.Create();
+            var parameters = ListFilter.Params("riwayatpenyakit", dateRange, status, kategori);
+            parameters.Add("module", module);
+            return (await conn.QueryAsync(
+                $"SELECT k.CaseId, k.PatientNik, k.PatientName, k.Kategori, k.VisitDate, group_concat(rp.Code || ' ' || rp.Display, '; ') AS Riwayat, k.EncounterSatuSehatId, {ListFilter.Status} FROM riwayat_penyakit rp JOIN kunjungan k ON k.CaseId = rp.CaseId WHERE rp.ModuleType = @module AND {ListFilter.Where} GROUP BY k.CaseId ORDER BY k.VisitDate, k.CaseId",
+                parameters)).ToList();
+        }
 
         public Task<List<dynamic>> GetListErmPemeriksaan(string key, string dateRange, string status, string kategori) => throw new NotImplementedException();
 

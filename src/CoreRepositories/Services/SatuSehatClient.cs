@@ -35,12 +35,13 @@ namespace CoreRepositories.Services
 
         /// <summary>
         /// One send: takes a token, runs work (which creates the resources and answers the ids
-        /// to log) and writes the log row under module. True only when work went through.
+        /// to log) and writes the log row under module, with success as its message when work
+        /// went through. True only then.
         /// </summary>
-        public async Task<bool> Send(string module, string caseId, string? kategori, string createBy, Func<Task<string>> work)
+        public async Task<bool> Send(string module, string caseId, string? kategori, string createBy, Func<Task<string>> work, string success = "Berhasil")
         {
             string? satuSehatId = null;
-            string message = "Berhasil";
+            string message = success;
             bool isSuccess = false;
             try
             {

@@ -35,7 +35,38 @@ namespace CoreRepositories.Services
             return id;
         });
 
-        public Task<bool> SendEncounterToSatuSehat(string caseId, string patientNik, string nakesNik, string kategori, string createBy) => throw new NotImplementedException();
+        private static readonly Dictionary<string, string> EncounterClass = new() { ["RJ"] = "AMB", ["RI"] = "IMP", ["IGD"] = "EMER" };
+
+        /// <summary>
+        /// Registers the visit as an Encounter in its room's Location and keeps its id on the visit.
+        /// </summary>
+        public Task<bool> SendEncounterToSatuSehat(string caseId, string patientNik, string nakesNik, string kategori, string createBy) => client.Send("encounter", caseId, kategori, createBy, async () =>
+        {
+            using var conn = db.Create();
+            var visit = await conn.QueryFirstOrDefaultAsync(
+                "SELECT k.VisitDate, r.Name, r.LocationSatuSehatId FROM kunjungan k LEFT JOIN ruangan r ON r.ActivityClass = k.ActivityClass WHERE k.CaseId = @caseId", new { caseId })
+                ?? throw new ArgumentException($"Kunjungan {caseId} tidak ditemukan");
+            if (!EncounterClass.TryGetValue(kategori, out var encounterClass))
+            {
+                throw new ArgumentException($"Kategori {kategori} tidak dikenal");
+            }
+            var patientId = await client.PatientId(patientNik);
+            var practitionerId = await client.PractitionerId(nakesNik);
+            var id = await client.Create(new
+            {
+                resourceType = "Encounter",
+                identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/encounter/{client.OrganizationId}", value = caseId } },
+                status = "arrived",
+                @class = new { system = "http://terminology.hl7.org/CodeSystem/v3-ActCode", code = encounterClass },
+                subject = new { reference = $"Patient/{patientId}" },
+                participant = new[] { new { individual = new { reference = $"Practitioner/{practitionerId}" } } },
+                period = new { start = (string)visit.VisitDate },
+                location = new[] { new { location = new { reference = $"Location/{visit.LocationSatuSehatId}", display = (string?)visit.Name } } },
+                serviceProvider = new { reference = $"Organization/{client.OrganizationId}" }
+            });
+            await conn.ExecuteAsync("UPDATE kunjungan SET EncounterSatuSehatId = @id WHERE CaseId = @caseId", new { id, caseId });
+            return id;
+        });
 
         public Task<bool> SendPharmacyDrug(string caseId, string createBy) => throw new NotImplementedException();
 

@@ -7,10 +7,12 @@ namespace CoreRepositories.Services
     public class SatuSehatService : ISatuSehatService
     {
         private readonly DbConnectionFactory db;
+        private readonly SatuSehatClient client;
 
-        public SatuSehatService(DbConnectionFactory db)
+        public SatuSehatService(DbConnectionFactory db, SatuSehatClient client)
         {
             this.db = db;
+            this.client = client;
         }
 
         public async Task<List<SatuSehatLog>> GetListSatuSehatLog()
@@ -27,7 +29,38 @@ namespace CoreRepositories.Services
 
         public Task<List<dynamic>> GetListCasesModuleDrug(string dateRange, string status, string kategori, string module) => throw new NotImplementedException();
 
-        public Task<bool> SendRiwayatPenyakitToSatuSehat(string caseId, string patientNik, string nakesNik, string encounterSatuSehatId, string kategori, string moduleType, string createBy, int index) => throw new NotImplementedException();
+        /// <summary>
+        /// A Condition for each history row of the case of moduleType (empty: every row), in the
+        /// visit's Encounter. index is the row's place in its batch, kept in the log message.
+        /// </summary>
+        public Task<bool> SendRiwayatPenyakitToSatuSehat(string caseId, string patientNik, string nakesNik, string encounterSatuSehatId, string kategori, string moduleType, string createBy, int index) => client.Send("riwayatpenyakit", caseId, kategori, createBy, async () =>
+        {
+            using var conn = db.Create();
+            var rows = (await conn.QueryAsync("SELECT Code, Display FROM riwayat_penyakit WHERE CaseId = @caseId AND (@moduleType = '' OR ModuleType = @moduleType) ORDER BY Id", new { caseId, moduleType })).ToList();
+            if (rows.Count == 0)
+            {
+                throw new ArgumentException($"Riwayat penyakit {caseId} tidak ditemukan");
+            }
+            var patientId = await client.PatientId(patientNik);
+            var practitionerId = await client.PractitionerId(nakesNik);
+            var ids = new List<string>();
+            foreach (var row in rows)
+            {
+                ids.Add(await client.Create(new
+                {
+                    resourceType = "Condition",
+                    clinicalStatus = Coding("http://terminology.hl7.org/CodeSystem/condition-clinical", "active", "Active"),
+                    category = new[] { Coding("http://terminology.hl7.org/CodeSystem/condition-category", "problem-list-item", "Problem List Item") },
+                    code = Coding("http://hl7.org/fhir/sid/icd-10", (string)row.Code, (string)row.Display),
+                    subject = new { reference = $"Patient/{patientId}" },
+                    encounter = new { reference = $"Encounter/{encounterSatuSehatId}" },
+                    recorder = new { reference = $"Practitioner/{practitionerId}" }
+                }));
+            }
+            return string.Join(",", ids);
+        }, $"Berhasil (urutan {index})");
+
+        private static object Coding(string system, string code, string display) => new { coding = new[] { new { system, code, display } } };
 
         public Task<bool> SendQuestionareSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, bool alergi, string createBy, string kategori) => throw new NotImplementedException();
 
