@@ -55,3 +55,22 @@ CREATE TABLE IF NOT EXISTS riwayat_penyakit (
     Code TEXT NOT NULL,
     Display TEXT NOT NULL
 );
+
+-- Examination records, Module being the screen's key. Alergi: '00' none, else the allergy code.
+-- The coded item (CodeSystem, Code, Display) is what the resource of its screen carries.
+CREATE TABLE IF NOT EXISTS erm_pemeriksaan (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    CaseId TEXT NOT NULL,
+    Module TEXT NOT NULL,
+    CreatedDate TEXT NOT NULL,
+    Alergi TEXT,
+    AlergiMakan TEXT,
+    AlergiUdara TEXT,
+    AlergiObat TEXT,
+    TindakLanjut TEXT,
+    DiagnosaPrimer TEXT,
+    KeluhanUtama TEXT,
+    CodeSystem TEXT,
+    Code TEXT,
+    Display TEXT
+);

@@ -51,7 +51,17 @@ namespace CoreRepositories.Services
                 parameters)).ToList();
         }
 
-        public Task<List<dynamic>> GetListErmPemeriksaan(string key, string dateRange, string status, string kategori) => throw new NotImplementedException();
+        /// <summary>
+        /// The examination records of the screen's key, with their visit's patient and Encounter id.
+        /// </summary>
+        public async Task<List<dynamic>> GetListErmPemeriksaan(string key, string dateRange, string status, string kategori)
+        {
+            using var conn = db.Create();
+            var parameters = ListFilter.Params(key, dateRange, status, kategori);
+            return (await conn.QueryAsync(
+                $"SELECT e.*, k.PatientNik, k.PatientName, k.Kategori, k.EncounterSatuSehatId, {ListFilter.Status} FROM erm_pemeriksaan e JOIN kunjungan k ON k.CaseId = e.CaseId WHERE e.Module = @logKey AND {ListFilter.Where} ORDER BY k.VisitDate, e.Id",
+                parameters)).ToList();
+        }
 
         public Task<List<dynamic>> GetListActivityDrugByCaseId(string caseId) => throw new NotImplementedException();
     }

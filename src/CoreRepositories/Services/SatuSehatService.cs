@@ -62,13 +62,91 @@ namespace CoreRepositories.Services
 
         private static object Coding(string system, string code, string display) => new { coding = new[] { new { system, code, display } } };
 
-        public Task<bool> SendQuestionareSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, bool alergi, string createBy, string kategori) => throw new NotImplementedException();
+        /// <summary>The references of one examination send, and the case's coded items under its key.</summary>
+        private sealed record Erm(object Patient, object Practitioner, object Encounter, List<object> Items);
 
-        public Task<bool> SendCareplanSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string tindakLanjut, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        /// <summary>
+        /// One examination send under the screen's key: creates each resource build makes (at
+        /// least one) and logs their ids.
+        /// </summary>
+        private Task<bool> SendErm(string key, string caseId, string patientNik, string nakesNik, string encounterId, string createBy, string kategori, Func<Erm, IEnumerable<object>> build) =>
+            client.Send(key, caseId, kategori, createBy, async () =>
+            {
+                using var conn = db.Create();
+                var items = (await conn.QueryAsync<(string System, string Code, string Display)>(
+                    "SELECT CodeSystem, Code, Display FROM erm_pemeriksaan WHERE CaseId = @caseId AND Module = @key AND Code IS NOT NULL ORDER BY Id", new { caseId, key }))
+                    .Select(i => Coding(i.System, i.Code, i.Display)).ToList();
+                var erm = new Erm(
+                    new { reference = $"Patient/{await client.PatientId(patientNik)}" },
+                    new { reference = $"Practitioner/{await client.PractitionerId(nakesNik)}" },
+                    new { reference = $"Encounter/{encounterId}" },
+                    items);
+                var ids = new List<string>();
+                foreach (var resource in build(erm))
+                {
+                    ids.Add(await client.Create(resource));
+                }
+                return ids.Count > 0 ? string.Join(",", ids) : throw new ArgumentException($"Data {key} {caseId} kosong");
+            });
 
-        public Task<bool> SendAlergyIntoleranceSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string alergi, string createdDate, string createBy, string kategori, string alergiMakan, string alergiUdara, string alergiObat) => throw new NotImplementedException();
+        public Task<bool> SendQuestionareSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, bool alergi, string createBy, string kategori) =>
+            SendErm("questionnaire", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => [new
+            {
+                resourceType = "QuestionnaireResponse",
+                status = "completed",
+                subject = e.Patient,
+                encounter = e.Encounter,
+                author = e.Practitioner,
+                source = e.Patient,
+                item = new[] { new { linkId = "alergi", text = "Apakah pasien memiliki riwayat alergi?", answer = new[] { new { valueBoolean = alergi } } } }
+            }]);
 
-        public Task<bool> SendClinicalImpressionSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string diagnosaPrimer, string createdDate, string createBy, string kategori, string keluhanUtama) => throw new NotImplementedException();
+        public Task<bool> SendCareplanSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string tindakLanjut, string createdDate, string createBy, string kategori) =>
+            SendErm("careplan", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => [new
+            {
+                resourceType = "CarePlan",
+                status = "active",
+                intent = "plan",
+                title = "Rencana Tindak Lanjut",
+                description = tindakLanjut,
+                subject = e.Patient,
+                encounter = e.Encounter,
+                created = createdDate,
+                author = e.Practitioner
+            }]);
+
+        /// <summary>
+        /// An AllergyIntolerance for each filled allergy: food, environment, medication.
+        /// </summary>
+        public Task<bool> SendAlergyIntoleranceSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string alergi, string createdDate, string createBy, string kategori, string alergiMakan, string alergiUdara, string alergiObat) =>
+            SendErm("alergyintolerance", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e =>
+                new[] { ("food", alergiMakan), ("environment", alergiUdara), ("medication", alergiObat) }
+                    .Where(a => !string.IsNullOrWhiteSpace(a.Item2))
+                    .Select(a => (object)new
+                    {
+                        resourceType = "AllergyIntolerance",
+                        identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/allergy/{client.OrganizationId}", value = $"{caseId}-{alergi}-{a.Item1}" } },
+                        clinicalStatus = Coding("http://terminology.hl7.org/CodeSystem/allergyintolerance-clinical", "active", "Active"),
+                        category = new[] { a.Item1 },
+                        code = new { text = a.Item2 },
+                        patient = e.Patient,
+                        encounter = e.Encounter,
+                        recordedDate = createdDate,
+                        recorder = e.Practitioner
+                    }));
+
+        public Task<bool> SendClinicalImpressionSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string diagnosaPrimer, string createdDate, string createBy, string kategori, string keluhanUtama) =>
+            SendErm("clinicalimpression", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => [new
+            {
+                resourceType = "ClinicalImpression",
+                status = "completed",
+                description = keluhanUtama,
+                subject = e.Patient,
+                encounter = e.Encounter,
+                effectiveDateTime = createdDate,
+                assessor = e.Practitioner,
+                summary = diagnosaPrimer
+            }]);
 
         public Task<bool> SendResumeDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
 
