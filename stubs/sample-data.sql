@@ -48,3 +48,22 @@ INSERT OR IGNORE INTO erm_pemeriksaan (Id, CaseId, Module, CreatedDate, Alergi, 
     (10, 'RJ-001', 'clinicalimpression', '2026-12-01T08:20:00+07:00', NULL, NULL, NULL, NULL, NULL, 'J06.9 Infeksi saluran napas atas', 'Batuk pilek 3 hari'),
     (11, 'RJ-002', 'clinicalimpression', '2026-12-01T09:50:00+07:00', NULL, NULL, NULL, NULL, NULL, 'A09 Gastroenteritis', 'Diare sejak kemarin'),
     (12, 'RJ-006', 'clinicalimpression', '2026-12-03T11:20:00+07:00', NULL, NULL, NULL, NULL, NULL, 'K29.7 Gastritis', 'Nyeri ulu hati');
+
+-- The coded items of the eight examination screens.
+INSERT OR IGNORE INTO erm_pemeriksaan (Id, CaseId, Module, CreatedDate, CodeSystem, Code, Display) VALUES
+    (21, 'RJ-001', 'resumediet', '2026-12-01T08:40:00+07:00', 'http://snomed.info/sct', '160670007', 'Diabetic diet'),
+    (22, 'RJ-002', 'resumediet', '2026-12-01T10:05:00+07:00', 'http://snomed.info/sct', '226211001', 'Soft diet'),
+    (23, 'RJ-001', 'procedure', '2026-12-01T08:25:00+07:00', 'http://hl7.org/fhir/sid/icd-9-cm', '89.03', 'Interview and evaluation, described as comprehensive'),
+    (24, 'RJ-002', 'procedure', '2026-12-01T09:55:00+07:00', 'http://hl7.org/fhir/sid/icd-9-cm', '99.18', 'Injection or infusion of electrolytes'),
+    (25, 'RJ-001', 'servicerequest', '2026-12-01T08:15:00+07:00', 'http://loinc.org', '2345-7', 'Glucose [Mass/volume] in Serum or Plasma'),
+    (26, 'RJ-002', 'servicerequest', '2026-12-01T09:45:00+07:00', 'http://loinc.org', '58410-2', 'CBC panel - Blood by Automated count'),
+    (27, 'RJ-001', 'specimen', '2026-12-01T08:18:00+07:00', 'http://snomed.info/sct', '119297000', 'Blood specimen'),
+    (28, 'RJ-002', 'specimen', '2026-12-01T09:48:00+07:00', 'http://snomed.info/sct', '119339001', 'Stool specimen'),
+    (29, 'RJ-001', 'diagnosticreport', '2026-12-01T09:00:00+07:00', 'http://loinc.org', '2345-7', 'Glucose [Mass/volume] in Serum or Plasma'),
+    (30, 'RJ-002', 'diagnosticreport', '2026-12-01T10:30:00+07:00', 'http://loinc.org', '58410-2', 'CBC panel - Blood by Automated count'),
+    (31, 'RJ-001', 'episodeofcares', '2026-12-01T08:00:00+07:00', 'http://terminology.kemkes.go.id/CodeSystem/episodeofcare-type', 'DM', 'Diabetes Mellitus'),
+    (32, 'RJ-002', 'episodeofcares', '2026-12-01T09:30:00+07:00', 'http://terminology.kemkes.go.id/CodeSystem/episodeofcare-type', 'MTBS', 'Manajemen Terpadu Balita Sakit'),
+    (33, 'RJ-001', 'imagingstudy', '2026-12-01T08:50:00+07:00', 'http://loinc.org', '36643-5', 'XR Chest 2 Views'),
+    (34, 'RJ-002', 'imagingstudy', '2026-12-01T10:10:00+07:00', 'http://loinc.org', '24558-9', 'US Abdomen'),
+    (35, 'RJ-001', 'immunization', '2026-12-01T08:45:00+07:00', 'http://hl7.org/fhir/sid/cvx', '141', 'Influenza, seasonal, injectable'),
+    (36, 'RJ-002', 'immunization', '2026-12-01T10:15:00+07:00', 'http://hl7.org/fhir/sid/cvx', '08', 'Hep B, adolescent or pediatric');

@@ -36,6 +36,14 @@ namespace SatuSehatUI.Tests
         [InlineData("/Pelayanan/care/plan", "KirimCarePlanPost", "careplan", "CarePlan")]
         [InlineData("/Pelayanan/alergy/intolerance", "KirimAlergyIntolerancePost", "alergyintolerance", "AllergyIntolerance")]
         [InlineData("/Pelayanan/clinical/impression", "KirimClinicalImpressionPost", "clinicalimpression", "ClinicalImpression")]
+        [InlineData("/Pelayanan/resume/diet", "KirimResumeDietPost", "resumediet", "Composition")]
+        [InlineData("/Pelayanan/procedure", "KirimProcedurePost", "procedure", "Procedure")]
+        [InlineData("/Pelayanan/service/request", "KirimServiceRequestPost", "servicerequest", "ServiceRequest")]
+        [InlineData("/Pelayanan/specimen", "KirimSpecimenPost", "specimen", "Specimen")]
+        [InlineData("/Pelayanan/diagnostic/report", "KirimDiagnosticReportPost", "diagnosticreport", "DiagnosticReport")]
+        [InlineData("/Pelayanan/episodeofcares/report", "KirimEpisodeOfCaresReportPost", "episodeofcares", "EpisodeOfCare")]
+        [InlineData("/Pelayanan/imagingstudy/report", "KirimImagingStudyReportPost", "imagingstudy", "ImagingStudy")]
+        [InlineData("/Pelayanan/immunization/report", "KirimImmunizationReportPost", "immunization", "Immunization")]
         public async Task TickedRowsAreSentAndShowAsSent(string path, string post, string key, string type)
         {
             app.Sql("DELETE FROM satusehat_log WHERE Module = @key", ("@key", key));
@@ -44,9 +52,13 @@ namespace SatuSehatUI.Tests
             await app.SentVisit(client, "RJ-002");
             Assert.Contains("Total : 2", await SendTicked(client, path, "/Pelayanan/" + post, "RJ-001", "RJ-002"));
 
-            var resource = await Resource(key, "RJ-001", type);
-            Assert.Equal($"Encounter/{encounter}", resource["encounter"]!["reference"]!.ToString());
-            Assert.Contains("Patient/P02478375538", resource.ToJsonString());
+            var resource = (await Resource(key, "RJ-001", type)).ToJsonString();
+            Assert.Contains(encounter, resource);
+            Assert.Contains("Patient/P02478375538", resource);
+            if (app.Sql("SELECT Code FROM erm_pemeriksaan WHERE CaseId = 'RJ-001' AND Module = @key", ("@key", key)) is string code)
+            {
+                Assert.Contains($"\"code\":\"{code}\"", resource);
+            }
             await Resource(key, "RJ-002", type);
             var sent = await client.GetStringAsync(path + string.Format(Filter, "sudah"));
             Assert.Contains("RJ-001#", sent);

@@ -148,20 +148,105 @@ namespace CoreRepositories.Services
                 summary = diagnosaPrimer
             }]);
 
-        public Task<bool> SendResumeDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        // The eight coded screens: a resource for each coded item of the case under the screen's key.
 
-        public Task<bool> SendProcedureDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendResumeDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("resumediet", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "Composition",
+                status = "final",
+                type = code,
+                title = "Resume Diet",
+                subject = e.Patient,
+                encounter = e.Encounter,
+                date = createdDate,
+                author = new[] { e.Practitioner },
+                custodian = new { reference = $"Organization/{client.OrganizationId}" }
+            }));
 
-        public Task<bool> SendServiceRequestSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendProcedureDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("procedure", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "Procedure",
+                status = "completed",
+                code,
+                subject = e.Patient,
+                encounter = e.Encounter,
+                performedDateTime = createdDate,
+                performer = new[] { new { actor = e.Practitioner } }
+            }));
 
-        public Task<bool> SendSpecimenSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendServiceRequestSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("servicerequest", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "ServiceRequest",
+                status = "active",
+                intent = "original-order",
+                code,
+                subject = e.Patient,
+                encounter = e.Encounter,
+                authoredOn = createdDate,
+                requester = e.Practitioner
+            }));
 
-        public Task<bool> SendDiagnosticReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendSpecimenSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("specimen", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "Specimen",
+                identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/specimen/{client.OrganizationId}", value = $"{caseId}|{encounterId}" } },
+                status = "available",
+                type = code,
+                subject = e.Patient,
+                collection = new { collectedDateTime = createdDate, collector = e.Practitioner }
+            }));
 
-        public Task<bool> SendEpisodeOfCaresReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendDiagnosticReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("diagnosticreport", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "DiagnosticReport",
+                status = "final",
+                code,
+                subject = e.Patient,
+                encounter = e.Encounter,
+                effectiveDateTime = createdDate,
+                performer = new[] { e.Practitioner }
+            }));
 
-        public Task<bool> SendImagingStudyReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendEpisodeOfCaresReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("episodeofcares", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "EpisodeOfCare",
+                identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/episode-of-care/{client.OrganizationId}", value = $"{caseId}|{encounterId}" } },
+                status = "active",
+                type = new[] { code },
+                patient = e.Patient,
+                managingOrganization = new { reference = $"Organization/{client.OrganizationId}" },
+                period = new { start = createdDate },
+                careManager = e.Practitioner
+            }));
 
-        public Task<bool> SendImmunizationReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) => throw new NotImplementedException();
+        public Task<bool> SendImagingStudyReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("imagingstudy", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "ImagingStudy",
+                status = "available",
+                procedureCode = new[] { code },
+                subject = e.Patient,
+                encounter = e.Encounter,
+                started = createdDate,
+                referrer = e.Practitioner
+            }));
+
+        public Task<bool> SendImmunizationReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+            SendErm("immunization", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            {
+                resourceType = "Immunization",
+                status = "completed",
+                vaccineCode = code,
+                patient = e.Patient,
+                encounter = e.Encounter,
+                occurrenceDateTime = createdDate,
+                performer = new[] { new { actor = e.Practitioner } }
+            }));
     }
 }
