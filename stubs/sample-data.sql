@@ -67,3 +67,10 @@ INSERT OR IGNORE INTO erm_pemeriksaan (Id, CaseId, Module, CreatedDate, CodeSyst
     (34, 'RJ-002', 'imagingstudy', '2026-12-01T10:10:00+07:00', 'http://loinc.org', '24558-9', 'US Abdomen'),
     (35, 'RJ-001', 'immunization', '2026-12-01T08:45:00+07:00', 'http://hl7.org/fhir/sid/cvx', '141', 'Influenza, seasonal, injectable'),
     (36, 'RJ-002', 'immunization', '2026-12-01T10:15:00+07:00', 'http://hl7.org/fhir/sid/cvx', '08', 'Hep B, adolescent or pediatric');
+
+INSERT OR IGNORE INTO obat (Id, CaseId, KfaCode, Name, Quantity, Dosage, DispenseType) VALUES
+    (1, 'RJ-001', '93000215', 'Metformin Hydrochloride 500 mg Tablet', 30, '2 x 1 tablet sesudah makan', 'FF'),
+    (2, 'RJ-001', '93000142', 'Paracetamol 500 mg Tablet', 10, '3 x 1 tablet bila demam', 'FF'),
+    (3, 'RJ-002', '93001234', 'Oralit Serbuk', 6, 'Setiap diare 1 sachet', 'FF'),
+    (4, 'RJ-002', '93001370', 'Zinc 20 mg Tablet Dispersibel', 10, '1 x 1 tablet', 'FF'),
+    (5, 'RI-001', '93000563', 'Amlodipine 10 mg Tablet', 30, '1 x 1 tablet', 'RF');

@@ -74,3 +74,17 @@ CREATE TABLE IF NOT EXISTS erm_pemeriksaan (
     Code TEXT,
     Display TEXT
 );
+
+-- The drugs of a visit. KfaCode is the drug's KFA code; DispenseType its supply type
+-- (FF first fill, RF refill, EM emergency).
+CREATE TABLE IF NOT EXISTS obat (
+    Id INTEGER PRIMARY KEY AUTOINCREMENT,
+    CaseId TEXT NOT NULL,
+    KfaCode TEXT NOT NULL,
+    Name TEXT NOT NULL,
+    Quantity INTEGER NOT NULL,
+    Dosage TEXT,
+    DispenseType TEXT NOT NULL DEFAULT 'FF',
+    MedicationSatuSehatId TEXT,
+    MedicationRequestSatuSehatId TEXT
+);

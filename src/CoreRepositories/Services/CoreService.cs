@@ -63,6 +63,10 @@ namespace CoreRepositories.Services
                 parameters)).ToList();
         }
 
-        public Task<List<dynamic>> GetListActivityDrugByCaseId(string caseId) => throw new NotImplementedException();
+        public async Task<List<dynamic>> GetListActivityDrugByCaseId(string caseId)
+        {
+            using var conn = db.Create();
+            return (await conn.QueryAsync("SELECT * FROM obat WHERE CaseId = @caseId ORDER BY Id", new { caseId })).ToList();
+        }
     }
 }

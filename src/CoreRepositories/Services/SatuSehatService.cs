@@ -27,7 +27,16 @@ namespace CoreRepositories.Services
             return (await conn.QueryAsync("SELECT ActivityClass, Name, LocationSatuSehatId FROM ruangan ORDER BY ActivityClass")).ToList();
         }
 
-        public Task<List<dynamic>> GetListCasesModuleDrug(string dateRange, string status, string kategori, string module) => throw new NotImplementedException();
+        /// <summary>
+        /// The visits with drugs, each with its state for the pharmacy screen's key module.
+        /// </summary>
+        public async Task<List<dynamic>> GetListCasesModuleDrug(string dateRange, string status, string kategori, string module)
+        {
+            using var conn = db.Create();
+            return (await conn.QueryAsync(
+                $"SELECT k.CaseId, k.PatientNik, k.PatientName, k.Kategori, k.VisitDate, k.EncounterSatuSehatId, count(o.Id) AS JumlahObat, max(o.DispenseType) AS DispenseType, {ListFilter.Status} FROM kunjungan k JOIN obat o ON o.CaseId = k.CaseId WHERE {ListFilter.Where} GROUP BY k.CaseId ORDER BY k.VisitDate, k.CaseId",
+                ListFilter.Params(module, dateRange, status, kategori))).ToList();
+        }
 
         /// <summary>
         /// A Condition for each history row of the case of moduleType (empty: every row), in the
