@@ -59,11 +59,12 @@ namespace SatuSehatUI.Tests
         /// </summary>
         public async Task<string> SentVisit(HttpClient client, string caseId)
         {
-            const string visit = "SELECT {0} FROM kunjungan WHERE CaseId = @caseId";
-            if (Sql(string.Format(visit, "EncounterSatuSehatId"), ("@caseId", caseId)) is string id) return id;
-            await client.GetAsync($"/Sumber/KirimLokasi?activityClass={Sql(string.Format(visit, "ActivityClass"), ("@caseId", caseId))}");
-            await client.GetAsync($"/Pelayanan/KirimKunjungan?caseId={caseId}&patientNik={Sql(string.Format(visit, "PatientNik"), ("@caseId", caseId))}&kategori={Sql(string.Format(visit, "Kategori"), ("@caseId", caseId))}");
-            return (string)Sql(string.Format(visit, "EncounterSatuSehatId"), ("@caseId", caseId))!;
+            const string encounter = "SELECT EncounterSatuSehatId FROM kunjungan WHERE CaseId = @caseId";
+            if (Sql(encounter, ("@caseId", caseId)) is string id) return id;
+            var visit = ((string)Sql("SELECT ActivityClass || '|' || PatientNik || '|' || Kategori FROM kunjungan WHERE CaseId = @caseId", ("@caseId", caseId))!).Split('|');
+            await client.GetAsync($"/Sumber/KirimLokasi?activityClass={visit[0]}");
+            await client.GetAsync($"/Pelayanan/KirimKunjungan?caseId={caseId}&patientNik={visit[1]}&kategori={visit[2]}");
+            return (string)Sql(encounter, ("@caseId", caseId))!;
         }
 
         /// <summary>A resource the stand-in stored, or null.</summary>
