@@ -30,6 +30,7 @@ namespace SatuSehatUI.Controllers
         }
         public async Task<IActionResult> Login()
         {
+            sessionInit();
             ViewBag.LoginAppName = setting.Value.LoginAppName;
             ViewBag.IsLoginPage = true;
             return View();
@@ -58,11 +59,11 @@ namespace SatuSehatUI.Controllers
                     HttpContext.Session.SetString("responseMessage", "Password Wajib Diisi");
                 }
 
-                // The service is called even when a field was found empty. A null user then
-                // overwrites the earlier message with the generic wrong-credentials text.
-                var user = await accountService.LoginUserV2(model.UserName, model.Pass, true);
+                // The service is called only when both fields were given, so the required-field
+                // message above is kept.
+                var user = isValidLogin ? await accountService.LoginUserV2(model.UserName, model.Pass, true) : null;
 
-                if (user == null)
+                if (isValidLogin && user == null)
                 {
                     isValidLogin = false;
                     HttpContext.Session.SetString("responseMessage", "Username / Password Salah");

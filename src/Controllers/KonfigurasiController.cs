@@ -39,13 +39,13 @@ namespace SatuSehatUI.Controllers
             }
             catch (ArgumentException ex)
             {
-                HttpContext.Session.SetString("responseMessage", "Get Error : " + ex.Message);
+                ViewBag.responseMessage = "Get Error : " + ex.Message;
                 logger.LogWarning(ex, "[Satu Sehat] [Konfigurasi] Get Exception Error : " + ex.Message);
                 return View(new SatuSehatCredential());
             }
             catch (System.Exception ex)
             {
-                HttpContext.Session.SetString("responseMessage", "Get Error : " + ex.Message);
+                ViewBag.responseMessage = "Get Error : " + ex.Message;
                 logger.LogError(ex, "[Satu Sehat] [Konfigurasi] Get Exception Error : " + ex.Message);
                 return View(new SatuSehatCredential());
             }
@@ -56,21 +56,21 @@ namespace SatuSehatUI.Controllers
         [ValidateAntiForgeryToken]
         public async Task<IActionResult> Credential(SatuSehatCredential model)
         {
-            bool isEdit = true;
-            // The stored credential is read only to decide between create and update. The posted
-            // model is what gets saved in both cases.
-            SatuSehatCredential credential = await coreService.GetCredentialSatuSehat(true);
-            if (credential == null)
-            {
-                // No credential exists yet, so this is a first save. The environment is forced to
-                // PRODUCTION whatever the form sent, and isEdit is false so the service creates
-                // rather than updates.
-                model.Environment = "PRODUCTION";
-                isEdit = false;
-            }
-
             try
             {
+                bool isEdit = true;
+                // The stored credential is read only to decide between create and update. The posted
+                // model is what gets saved in both cases.
+                SatuSehatCredential credential = await coreService.GetCredentialSatuSehat(true);
+                if (credential == null)
+                {
+                    // No credential exists yet, so this is a first save. The environment is forced to
+                    // PRODUCTION whatever the form sent, and isEdit is false so the service creates
+                    // rather than updates.
+                    model.Environment = "PRODUCTION";
+                    isEdit = false;
+                }
+
                 if (await coreService.SaveCredentialSatuSehat(model, isEdit))
                 {
                     HttpContext.Session.SetString("responseMessage", "Credential Berhasil Disimpan");

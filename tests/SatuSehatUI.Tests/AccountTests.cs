@@ -24,16 +24,18 @@ namespace SatuSehatUI.Tests
         }
 
         [Theory]
-        [InlineData("admin", "salah")]
-        [InlineData("tidakada", "admin123")]
-        [InlineData("", "admin123")]
-        public async Task FailedLoginReturnsToLoginPageWithReason(string user, string pass)
+        [InlineData("admin", "salah", "Username / Password Salah")]
+        [InlineData("tidakada", "admin123", "Username / Password Salah")]
+        [InlineData("", "admin123", "Username Wajib Diisi")]
+        public async Task FailedLoginReturnsToLoginPageWithReason(string user, string pass, string reason)
         {
             var (client, page) = await app.SignIn(user, pass);
             Assert.Equal("/Account/Login", page.RequestMessage!.RequestUri!.AbsolutePath);
-            Assert.Contains("Username / Password Salah", await AppFixture.Text(page));
-            // The reason shows once.
-            Assert.DoesNotContain("Salah", await client.GetStringAsync("/Account/Login"));
+            Assert.Contains(reason, await AppFixture.Text(page));
+            // The reason shows once, and not on the home page after a later sign-in.
+            Assert.DoesNotContain(reason, await client.GetStringAsync("/Account/Login"));
+            var home = await AppFixture.PostForm(client, "/Account/Login", "/Account/Login", ("UserName", "admin"), ("Pass", "admin123"));
+            Assert.DoesNotContain(reason, await AppFixture.Text(home));
         }
 
         [Fact]
