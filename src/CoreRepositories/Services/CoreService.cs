@@ -57,10 +57,9 @@ namespace CoreRepositories.Services
         public async Task<List<dynamic>> GetListErmPemeriksaan(string key, string dateRange, string status, string kategori)
         {
             using var conn = db.Create();
-            var parameters = ListFilter.Params(key, dateRange, status, kategori);
             return (await conn.QueryAsync(
                 $"SELECT e.*, k.PatientNik, k.PatientName, k.Kategori, k.EncounterSatuSehatId, {ListFilter.Status} FROM erm_pemeriksaan e JOIN kunjungan k ON k.CaseId = e.CaseId WHERE e.Module = @logKey AND {ListFilter.Where} ORDER BY k.VisitDate, e.Id",
-                parameters)).ToList();
+                ListFilter.Params(key, dateRange, status, kategori))).ToList();
         }
 
         public async Task<List<dynamic>> GetListActivityDrugByCaseId(string caseId)

@@ -131,7 +131,7 @@ namespace CoreRepositories.Services
             SendErm("alergyintolerance", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e =>
                 new[] { ("food", alergiMakan), ("environment", alergiUdara), ("medication", alergiObat) }
                     .Where(a => !string.IsNullOrWhiteSpace(a.Item2))
-                    .Select(a => (object)new
+                    .Select(a => new
                     {
                         resourceType = "AllergyIntolerance",
                         identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/allergy/{client.OrganizationId}", value = $"{caseId}-{alergi}-{a.Item1}" } },
@@ -160,7 +160,7 @@ namespace CoreRepositories.Services
         // The eight coded screens: a resource for each coded item of the case under the screen's key.
 
         public Task<bool> SendResumeDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("resumediet", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("resumediet", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "Composition",
                 status = "final",
@@ -174,7 +174,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendProcedureDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("procedure", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("procedure", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "Procedure",
                 status = "completed",
@@ -186,7 +186,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendServiceRequestSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("servicerequest", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("servicerequest", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "ServiceRequest",
                 status = "active",
@@ -199,7 +199,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendSpecimenSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("specimen", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("specimen", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "Specimen",
                 identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/specimen/{client.OrganizationId}", value = $"{caseId}|{encounterId}" } },
@@ -210,7 +210,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendDiagnosticReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("diagnosticreport", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("diagnosticreport", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "DiagnosticReport",
                 status = "final",
@@ -222,7 +222,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendEpisodeOfCaresReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("episodeofcares", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("episodeofcares", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "EpisodeOfCare",
                 identifier = new[] { new { system = $"http://sys-ids.kemkes.go.id/episode-of-care/{client.OrganizationId}", value = $"{caseId}|{encounterId}" } },
@@ -235,7 +235,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendImagingStudyReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("imagingstudy", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("imagingstudy", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "ImagingStudy",
                 status = "available",
@@ -247,7 +247,7 @@ namespace CoreRepositories.Services
             }));
 
         public Task<bool> SendImmunizationReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
-            SendErm("immunization", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => (object)new
+            SendErm("immunization", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "Immunization",
                 status = "completed",
