@@ -738,9 +738,9 @@ namespace SatuSehatUI.Controllers.RawatJalan
                     var encounterId = payloadSplit[2];
                     var kategory = payloadSplit[3];
                     var createdDate = payloadSplit[4];
-                    // The procedure rows are sent through SendProcedureDietSatuSehat, with the
+                    // The procedure rows are sent through SendProcedureSatuSehat, with the
                     // same argument order as the diet-summary job.
-                    backgroundJobClient.Schedule<ISatuSehatService>(x => x.SendProcedureDietSatuSehat(caseId, patientNik, nakesNik, encounterId, createdDate, createBy, kategory), TimeSpan.FromSeconds(3 * i));
+                    backgroundJobClient.Schedule<ISatuSehatService>(x => x.SendProcedureSatuSehat(caseId, patientNik, nakesNik, encounterId, createdDate, createBy, kategory), TimeSpan.FromSeconds(3 * i));
                 }
                 logger.LogInformation($"[Satu Sehat] Kirim Procedure Bulk Background Process - Total : {payload.Length}");
                 HttpContext.Session.SetString("responseMessage", $"Kirim Procedure Berjalan Dalam Background Process - Total : {payload.Length} Silahkan Refresh Berkala");

@@ -17,7 +17,7 @@ namespace CoreRepositories.Interfacases
         Task<bool> SendAlergyIntoleranceSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string alergi, string createdDate, string createBy, string kategori, string alergiMakan, string alergiUdara, string alergiObat);
         Task<bool> SendClinicalImpressionSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string diagnosaPrimer, string createdDate, string createBy, string kategori, string keluhanUtama);
         Task<bool> SendResumeDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori);
-        Task<bool> SendProcedureDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori);
+        Task<bool> SendProcedureSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori);
         Task<bool> SendServiceRequestSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori);
         Task<bool> SendSpecimenSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori);
         Task<bool> SendDiagnosticReportSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori);

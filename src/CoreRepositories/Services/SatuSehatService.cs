@@ -173,7 +173,7 @@ namespace CoreRepositories.Services
                 custodian = new { reference = $"Organization/{client.OrganizationId}" }
             }));
 
-        public Task<bool> SendProcedureDietSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
+        public Task<bool> SendProcedureSatuSehat(string caseId, string patientNik, string nakesNik, string encounterId, string createdDate, string createBy, string kategori) =>
             SendErm("procedure", caseId, patientNik, nakesNik, encounterId, createBy, kategori, e => e.Items.Select(code => new
             {
                 resourceType = "Procedure",
